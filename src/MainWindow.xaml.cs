@@ -1,4 +1,5 @@
 using Microsoft.Win32;
+using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -70,7 +71,7 @@ namespace MelroRio.SyncUtility
             // Initialize the notify icon
             notifyIcon = new System.Windows.Forms.NotifyIcon
             {
-                Icon = new System.Drawing.Icon("favicon.ico"),
+                Icon = new System.Drawing.Icon(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "favicon.ico")),
                 Visible = true,
                 Text = AppName
             };

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace MelroRio.SyncUtility
+{
+    public partial class App : Application
+    {
+    }
+}
