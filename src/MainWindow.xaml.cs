@@ -318,8 +318,8 @@ namespace MelroRio.SyncUtility
 
         private void SyncDataToApi(DateTime? start = null, DateTime? end = null)
         {
-            // For SQL Server this also sets databaseType from the settings file; the type
-            // comparisons below rely on that.
+            // This also sets databaseType, from the settings file or, for the custom config, to
+            // SQL Server; the type comparisons below rely on that.
             var connectionString = ReadDatabaseConnection();
             if (string.IsNullOrEmpty(connectionString))
                 return;
@@ -457,9 +457,10 @@ namespace MelroRio.SyncUtility
             if (!File.Exists(settingsFilePath))
             {
                 // Without the eTimeTrackLite file, only a "custom" config builds a connection,
-                // from values in appsettings.txt; databaseType is then never set.
+                // a SQL Server one from values in appsettings.txt.
                 if (!string.IsNullOrEmpty(databaseConfig) && databaseConfig.Equals("custom", StringComparison.OrdinalIgnoreCase))
                 {
+                    databaseType = "MS SQL Server";
                     authentication = "Integrated Security=False";
 
                     if (!string.IsNullOrEmpty(databaseUser) && !string.IsNullOrEmpty(databasePassword))
