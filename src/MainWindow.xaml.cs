@@ -45,7 +45,8 @@ namespace MelroRio.SyncUtility
         private static string ApiKeyFilePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings.txt");
         /// <summary>
         /// Line one is "Yes" or "No" for starting with Windows, line two is the same for
-        /// notifications, and lines three to five hold the database config, user and password.
+        /// notifications, and lines three to seven hold the database config, user, password,
+        /// server and database.
         /// </summary>
         private static string appSettingsFilePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "appsettings.txt");
 
@@ -265,8 +266,9 @@ namespace MelroRio.SyncUtility
                 // whole sync.
                 Application.Current.Dispatcher.Invoke(() => SyncDataToApi());
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Application.Current.Dispatcher.Invoke(() => Notify("error", $"Sync Error: {ex.Message}"));
             }
         }
 
@@ -340,22 +342,26 @@ namespace MelroRio.SyncUtility
             {
                 try
                 {
-                    // The table name comes from the current month and year, not from the requested
-                    // range, so a range in an earlier month is queried against this month's table:
-                    // in March 2024 it is DeviceLogs_3_2024.
-                    var month = DateTime.Now.Month;
-                    var year = DateTime.Now.Year;
-                    string logTable = $"DeviceLogs_{month}_{year}";
-                    connection.Open();
-                    var command = new SqlCommand($"SELECT * FROM {logTable} WHERE LogDate BETWEEN @SDate AND @EDate", connection);
-                    // SqlDbType.Date drops the time, so the end date includes punches only at
-                    // midnight; the default covers yesterday to today.
-                    command.Parameters.Add("@SDate", SqlDbType.Date).Value = start ?? DateTime.Today.AddDays(-1);
-                    command.Parameters.Add("@EDate", SqlDbType.Date).Value = end ?? DateTime.Today;
-
-                    var adapter = new SqlDataAdapter(command);
+                    // Each month has its own table, DeviceLogs_3_2024 for March 2024, so every month
+                    // from the start date to the end date is read into one table of logs.
+                    var startDate = start ?? DateTime.Today.AddDays(-1);
+                    var endDate = end ?? DateTime.Today;
                     var logs = new DataTable();
-                    adapter.Fill(logs);
+                    connection.Open();
+                    for (var monthStart = new DateTime(startDate.Year, startDate.Month, 1); monthStart <= endDate; monthStart = monthStart.AddMonths(1))
+                    {
+                        var month = monthStart.Month;
+                        var year = monthStart.Year;
+                        string logTable = $"DeviceLogs_{month}_{year}";
+                        var command = new SqlCommand($"SELECT * FROM {logTable} WHERE LogDate BETWEEN @SDate AND @EDate", connection);
+                        // The end bound is the last moment of the end day, so punches during that day
+                        // are synced; the default covers yesterday to today.
+                        command.Parameters.Add("@SDate", SqlDbType.Date).Value = startDate;
+                        command.Parameters.Add("@EDate", SqlDbType.DateTime2).Value = endDate.Date.AddDays(1).AddTicks(-1);
+
+                        var adapter = new SqlDataAdapter(command);
+                        adapter.Fill(logs);
+                    }
 
                     if (logs.Rows.Count > 0)
                     {
@@ -387,21 +393,26 @@ namespace MelroRio.SyncUtility
 
                     try
                     {
-                        var month = DateTime.Now.Month;
-                        var year = DateTime.Now.Year;
-                        string logTable = $"DeviceLogs_{month}_{year}";
+                        var startDate = start ?? DateTime.Today.AddDays(-2);
+                        var endDate = end ?? DateTime.Today;
+                        var logs = new DataTable();
                         connection.Open();
 
-                        var command = new OleDbCommand($"SELECT * FROM {logTable} WHERE LogDate BETWEEN @SDate AND @EDate", connection);
-                        // OLE DB binds parameters by position, so @SDate and @EDate must be added
-                        // in the order they appear in the SQL; by default Access looks back two
-                        // days, SQL Server one.
-                        command.Parameters.Add("@SDate", OleDbType.Date).Value = start ?? DateTime.Today.AddDays(-2);
-                        command.Parameters.Add("@EDate", OleDbType.Date).Value = end ?? DateTime.Today;
+                        for (var monthStart = new DateTime(startDate.Year, startDate.Month, 1); monthStart <= endDate; monthStart = monthStart.AddMonths(1))
+                        {
+                            var month = monthStart.Month;
+                            var year = monthStart.Year;
+                            string logTable = $"DeviceLogs_{month}_{year}";
+                            var command = new OleDbCommand($"SELECT * FROM {logTable} WHERE LogDate BETWEEN @SDate AND @EDate", connection);
+                            // OLE DB binds parameters by position, so @SDate and @EDate must be added
+                            // in the order they appear in the SQL; by default Access looks back two
+                            // days, SQL Server one, up to the last moment of the end day.
+                            command.Parameters.Add("@SDate", OleDbType.Date).Value = startDate;
+                            command.Parameters.Add("@EDate", OleDbType.Date).Value = endDate.Date.AddDays(1).AddTicks(-1);
 
-                        var adapter = new OleDbDataAdapter(command);
-                        var logs = new DataTable();
-                        adapter.Fill(logs);
+                            var adapter = new OleDbDataAdapter(command);
+                            adapter.Fill(logs);
+                        }
 
                         if (logs.Rows.Count > 0)
                         {
@@ -461,14 +472,16 @@ namespace MelroRio.SyncUtility
                 if (!string.IsNullOrEmpty(databaseConfig) && databaseConfig.Equals("custom", StringComparison.OrdinalIgnoreCase))
                 {
                     databaseType = "MS SQL Server";
-                    authentication = "Integrated Security=False";
 
+                    // With a user and password the login is SQL Server's; without them it stays
+                    // Windows authentication.
                     if (!string.IsNullOrEmpty(databaseUser) && !string.IsNullOrEmpty(databasePassword))
                     {
+                        authentication = "Integrated Security=False";
                         userCredentials = $"user Id={databaseUser};Password={databasePassword};";
                     }
 
-                    connectionString = $"Server={databaseSrc};Database={databaseName};{userCredentials}{authentication};Trusted_Connection=True;MultipleActiveResultSets=true;";
+                    connectionString = $"Server={databaseSrc};Database={databaseName};{userCredentials}{authentication};MultipleActiveResultSets=true;";
                     return connectionString;
                 }
                 else
@@ -518,7 +531,7 @@ namespace MelroRio.SyncUtility
                 {
                     string xAutority = apiURL.Replace("https://", "").Split('.')[0];
 
-                    var client = new RestSharp.RestClient();
+                    using var client = new RestSharp.RestClient();
                     client.AddDefaultHeader("Content-Type", "application/json");
                     client.AddDefaultHeader("x-API-Key", apiKey);
                     client.AddDefaultHeader("x-Authority", xAutority);
@@ -605,6 +618,8 @@ namespace MelroRio.SyncUtility
                     databaseConfig = appSettings.Length > 2 ? appSettings[2].Trim() : string.Empty;
                     databaseUser = appSettings.Length > 3 ? appSettings[3].Trim() : string.Empty;
                     databasePassword = appSettings.Length > 4 ? appSettings[4].Trim() : string.Empty;
+                    databaseSrc = appSettings.Length > 5 ? appSettings[5].Trim() : string.Empty;
+                    databaseName = appSettings.Length > 6 ? appSettings[6].Trim() : string.Empty;
                 }
             }
             catch (IOException ex)
