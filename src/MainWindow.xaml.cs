@@ -529,12 +529,12 @@ namespace MelroRio.SyncUtility
             {
                 try
                 {
-                    string xAutority = apiURL.Replace("https://", "").Split('.')[0];
+                    string xAuthority = apiURL.Replace("https://", "").Split('.')[0];
 
                     using var client = new RestSharp.RestClient();
                     client.AddDefaultHeader("Content-Type", "application/json");
                     client.AddDefaultHeader("x-API-Key", apiKey);
-                    client.AddDefaultHeader("x-Authority", xAutority);
+                    client.AddDefaultHeader("x-Authority", xAuthority);
 
                     var request = new RestSharp.RestRequest(apiURL, RestSharp.Method.Post);
                     // The body is a string already serialized to JSON and is sent as the request
