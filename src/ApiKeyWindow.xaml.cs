@@ -34,7 +34,7 @@ namespace MelroRio.SyncUtility
                 MessageBox.Show("API Key saved successfully.", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
                 Close();
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 MessageBox.Show($"Failed to save API Key: {ex.Message}", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }

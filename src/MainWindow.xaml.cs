@@ -282,7 +282,7 @@ namespace MelroRio.SyncUtility
 
                 // TimeSpan.Days truncates, so a span of 30 days and some hours still passes here;
                 // this check only warns and blocks nothing.
-                if (endDate < startDate || (daysByDifference).Days > 30)
+                if (endDate < startDate || daysByDifference.Days > 30)
                 {
                     MessageBox.Show("Ensure the date range is valid and does not exceed 30 days.", "Invalid Date Range", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
@@ -382,7 +382,7 @@ namespace MelroRio.SyncUtility
         private void SyncFromAccessDatabase(string connectionString, DateTime? start = null, DateTime? end = null)
         {
             // A 64-bit process needs the ACE provider; Jet exists only for 32-bit processes.
-            var provider = System.Environment.Is64BitProcess ? "Microsoft.ACE.OLEDB.12.0" : "Microsoft.Jet.OLEDB.4.0";
+            var provider = Environment.Is64BitProcess ? "Microsoft.ACE.OLEDB.12.0" : "Microsoft.Jet.OLEDB.4.0";
             // For Access the value from ReadDatabaseConnection is the file path, wrapped here into
             // a full OLE DB connection string.
             connectionString = $"Provider={provider};Data Source={connectionString};Persist Security Info=False;";
@@ -643,7 +643,7 @@ namespace MelroRio.SyncUtility
 
         private void ExitButton_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Application.Current.Shutdown();
+            Application.Current.Shutdown();
         }
     }
 

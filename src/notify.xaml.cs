@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
-using WpfApplication = System.Windows.Application;
-using WindowsFormsApplication = System.Windows.Forms.Application;
 using System.Threading.Tasks;
 
 namespace MelroRio.SyncUtility
