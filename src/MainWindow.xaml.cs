@@ -336,23 +336,32 @@ namespace MelroRio.SyncUtility
             }
         }
 
+        /// <summary>
+        /// Each month has its own log table, DeviceLogs_3_2024 for March 2024; this gives the
+        /// tables of every month from the start date to the end date.
+        /// </summary>
+        private static IEnumerable<string> LogTables(DateTime startDate, DateTime endDate)
+        {
+            for (var monthStart = new DateTime(startDate.Year, startDate.Month, 1); monthStart <= endDate; monthStart = monthStart.AddMonths(1))
+            {
+                yield return $"DeviceLogs_{monthStart.Month}_{monthStart.Year}";
+            }
+        }
+
         private void SyncFromSqlServer(string connectionString, DateTime? start = null, DateTime? end = null)
         {
             using (var connection = new SqlConnection(connectionString))
             {
                 try
                 {
-                    // Each month has its own table, DeviceLogs_3_2024 for March 2024, so every month
-                    // from the start date to the end date is read into one table of logs.
+                    // Every month's table from the start date to the end date is read into one
+                    // table of logs.
                     var startDate = start ?? DateTime.Today.AddDays(-1);
                     var endDate = end ?? DateTime.Today;
                     var logs = new DataTable();
                     connection.Open();
-                    for (var monthStart = new DateTime(startDate.Year, startDate.Month, 1); monthStart <= endDate; monthStart = monthStart.AddMonths(1))
+                    foreach (var logTable in LogTables(startDate, endDate))
                     {
-                        var month = monthStart.Month;
-                        var year = monthStart.Year;
-                        string logTable = $"DeviceLogs_{month}_{year}";
                         var command = new SqlCommand($"SELECT * FROM {logTable} WHERE LogDate BETWEEN @SDate AND @EDate", connection);
                         // The end bound is the last moment of the end day, so punches during that day
                         // are synced; the default covers yesterday to today.
@@ -398,11 +407,8 @@ namespace MelroRio.SyncUtility
                         var logs = new DataTable();
                         connection.Open();
 
-                        for (var monthStart = new DateTime(startDate.Year, startDate.Month, 1); monthStart <= endDate; monthStart = monthStart.AddMonths(1))
+                        foreach (var logTable in LogTables(startDate, endDate))
                         {
-                            var month = monthStart.Month;
-                            var year = monthStart.Year;
-                            string logTable = $"DeviceLogs_{month}_{year}";
                             var command = new OleDbCommand($"SELECT * FROM {logTable} WHERE LogDate BETWEEN @SDate AND @EDate", connection);
                             // OLE DB binds parameters by position, so @SDate and @EDate must be added
                             // in the order they appear in the SQL; by default Access looks back two
